@@ -1,0 +1,160 @@
+using System;
+using System.Collections.Generic;
+using Xunit;
+
+namespace Thorlabs.PM100D.Tests
+{
+	/// <summary>
+	/// Jobs 11 to 23: the measurement settings, their ranges, attributes and defaults.
+	/// </summary>
+	public class SettingsTests
+	{
+		delegate int Setter(PM100D_Drv meter, double value);
+		delegate int Getter(PM100D_Drv meter, Int16 attribute, out double value);
+		delegate int StateSetter(PM100D_Drv meter, bool value);
+		delegate int StateGetter(PM100D_Drv meter, out bool value);
+
+		/// <summary>
+		/// The settings read with an attribute: name, setter, getter, min, max, default, a value inside and one
+		/// just outside the range.
+		/// </summary>
+		static readonly Dictionary<string, (Setter set, Getter get, double min, double max, double dflt, double inside, double outside)> Ranged = new()
+		{
+			["Attenuation"] = ((m, v) => m.setAttenuation(v), (PM100D_Drv m, Int16 a, out double v) => m.getAttenuation(a, out v), -100, 999.999999, 0, 10, -100.5),
+			["BeamDia"] = ((m, v) => m.setBeamDia(v), (PM100D_Drv m, Int16 a, out double v) => m.getBeamDia(a, out v), 1e-4, 1e-2, 1e-3, 5e-3, 1.1e-2),
+			["Wavelength"] = ((m, v) => m.setWavelength(v), (PM100D_Drv m, Int16 a, out double v) => m.getWavelength(a, out v), 1.18e-10, 1.5e-5, 6.35e-7, 1.55e-6, 1.6e-5),
+			["PhotodiodeResponsivity"] = ((m, v) => m.setPhotodiodeResponsivity(v), (PM100D_Drv m, Int16 a, out double v) => m.getPhotodiodeResponsivity(a, out v), 1e-4, 2, 0.5, 0.8, 2.1),
+			["ThermopileResponsivity"] = ((m, v) => m.setThermopileResponsivity(v), (PM100D_Drv m, Int16 a, out double v) => m.getThermopileResponsivity(a, out v), 0.01, 1000, 1, 0.25, 0.005),
+			["PyrosensorResponsivity"] = ((m, v) => m.setPyrosensorResponsivity(v), (PM100D_Drv m, Int16 a, out double v) => m.getPyrosensorResponsivity(a, out v), 0.001, 1000, 1, 12, 1001),
+			["EnergyRange"] = ((m, v) => m.setEnergyRange(v), (PM100D_Drv m, Int16 a, out double v) => m.getEnergyRange(a, out v), 0, 10, 1, 0.5, 10.5),
+			["EnergyRef"] = ((m, v) => m.setEnergyRef(v), (PM100D_Drv m, Int16 a, out double v) => m.getEnergyRef(a, out v), -50, 50, 0, -20, 51),
+			["PowerRange"] = ((m, v) => m.setPowerRange(v), (PM100D_Drv m, Int16 a, out double v) => m.getPowerRange(a, out v), 0, 10, 10, 0.1, -0.1),
+			["PowerRef"] = ((m, v) => m.setPowerRef(v), (PM100D_Drv m, Int16 a, out double v) => m.getPowerRef(a, out v), -150, 150, 0, 75, 151),
+			["PeakThreshold"] = ((m, v) => m.setPeakThreshold(v), (PM100D_Drv m, Int16 a, out double v) => m.getPeakThreshold(a, out v), 0, 1200, 0, 600, 1201),
+			["AccelTau"] = ((m, v) => m.setAccelTau(v), (PM100D_Drv m, Int16 a, out double v) => m.getAccelTau(a, out v), 0.07, 0.2, 0.1, 0.2, 0.15),
+		};
+
+		public static IEnumerable<object[]> RangedNames()
+		{
+			foreach (string name in Ranged.Keys)
+				yield return new object[] { name };
+		}
+
+		[Theory]
+		[MemberData(nameof(RangedNames))]
+		public void RangedSettingReadsBackLimitsDefaultAndRefusesOutside(string name)
+		{
+			var s = Ranged[name];
+			using (PM100D_Drv meter = Driver.Open())
+			{
+				double value;
+				s.get(meter, PM100D_DrvConstants.AttrMinVal, out value);
+				Assert.Equal(s.min, value);
+				s.get(meter, PM100D_DrvConstants.AttrMaxVal, out value);
+				Assert.Equal(s.max, value);
+				s.get(meter, PM100D_DrvConstants.AttrDfltVal, out value);
+				Assert.Equal(s.dflt, value);
+
+				s.set(meter, s.inside);
+				Driver.Fails(Driver.ParamRange, () => s.set(meter, s.outside));
+				s.get(meter, PM100D_DrvConstants.AttrSetVal, out value);
+				Assert.Equal(s.inside, value);
+
+				meter.reset();
+				s.get(meter, PM100D_DrvConstants.AttrSetVal, out value);
+				Assert.Equal(s.dflt, value);
+			}
+		}
+
+		[Fact]
+		public void AttributeOutsideZeroToThreeThrowsInvalidAttribute()
+		{
+			using (PM100D_Drv meter = Driver.Open())
+				Driver.Fails(Driver.InvalidAttr, () => meter.getWavelength(4, out _));
+		}
+
+		static readonly Dictionary<string, (StateSetter set, StateGetter get, bool dflt)> States = new()
+		{
+			["EnergyRefState"] = ((m, v) => m.setEnergyRefState(v), (PM100D_Drv m, out bool v) => m.getEnergyRefState(out v), false),
+			["PowerAutoRange"] = ((m, v) => m.setPowerAutoRange(v), (PM100D_Drv m, out bool v) => m.getPowerAutorange(out v), true),
+			["PowerRefState"] = ((m, v) => m.setPowerRefState(v), (PM100D_Drv m, out bool v) => m.getPowerRefState(out v), false),
+			["InputFilterState"] = ((m, v) => m.setInputFilterState(v), (PM100D_Drv m, out bool v) => m.getInputFilterState(out v), false),
+			["AccelState"] = ((m, v) => m.setAccelState(v), (PM100D_Drv m, out bool v) => m.getAccelState(out v), false),
+			["AccelMode"] = ((m, v) => m.setAccelMode(v), (PM100D_Drv m, out bool v) => m.getAccelMode(out v), false),
+		};
+
+		public static IEnumerable<object[]> StateNames()
+		{
+			foreach (string name in States.Keys)
+				yield return new object[] { name };
+		}
+
+		[Theory]
+		[MemberData(nameof(StateNames))]
+		public void OnOffStateTogglesFromItsDefault(string name)
+		{
+			var s = States[name];
+			using (PM100D_Drv meter = Driver.Open())
+			{
+				bool state;
+				s.get(meter, out state);
+				Assert.Equal(s.dflt, state);
+				s.set(meter, !s.dflt);
+				s.get(meter, out state);
+				Assert.Equal(!s.dflt, state);
+			}
+		}
+
+		[Fact]
+		public void AverageCountTakes1To1000()
+		{
+			using (PM100D_Drv meter = Driver.Open())
+			{
+				Int16 count;
+				meter.setAvgCnt(1000);
+				Driver.Fails(Driver.ParamRange, () => meter.setAvgCnt(0));
+				Driver.Fails(Driver.ParamRange, () => meter.setAvgCnt(1001));
+				meter.getAvgCnt(out count);
+				Assert.Equal(1000, count);
+			}
+		}
+
+		[Fact]
+		public void PowerUnitIsWattOrDbm()
+		{
+			using (PM100D_Drv meter = Driver.Open())
+			{
+				Int16 unit;
+				meter.setPowerUnit(PM100D_DrvConstants.PowerUnitDbm);
+				Driver.Fails(Driver.ParamRange, () => meter.setPowerUnit(2));
+				meter.getPowerUnit(out unit);
+				Assert.Equal(PM100D_DrvConstants.PowerUnitDbm, unit);
+			}
+		}
+
+		[Fact]
+		public void InputAdapterTypeTakes0To3()
+		{
+			using (PM100D_Drv meter = Driver.Open())
+			{
+				Int16 type;
+				meter.setInputAdapterType(3);
+				Driver.Fails(Driver.ParamRange, () => meter.setInputAdapterType(4));
+				meter.getInputAdapterType(out type);
+				Assert.Equal(3, type);
+			}
+		}
+
+		[Fact]
+		public void FrequencyRangeIs0To100kHz()
+		{
+			using (PM100D_Drv meter = Driver.Open())
+			{
+				double lower, upper;
+				meter.getFreqRange(out lower, out upper);
+				Assert.Equal(0, lower);
+				Assert.Equal(100000, upper);
+			}
+		}
+	}
+}
