@@ -255,8 +255,8 @@ int PM100D_identificationQuery(intptr_t handle, char *manufacturer, char *device
 
 int PM100D_revisionQuery(intptr_t handle, char *driverRevision, char *firmwareRevision)
 {
-	METER_OR_FAIL(m, handle);
-	(void)m;
+	if (!meterOf(handle))
+		return PM100D_ERR_INVALID_SESSION;
 	copyText(driverRevision, DRIVER_REVISION);
 	copyText(firmwareRevision, FIRMWARE_REVISION);
 	return PM100D_SUCCESS;
@@ -264,16 +264,16 @@ int PM100D_revisionQuery(intptr_t handle, char *driverRevision, char *firmwareRe
 
 int PM100D_getCalibrationMsg(intptr_t handle, char *message)
 {
-	METER_OR_FAIL(m, handle);
-	(void)m;
+	if (!meterOf(handle))
+		return PM100D_ERR_INVALID_SESSION;
 	copyText(message, CALIBRATION_MSG);
 	return PM100D_SUCCESS;
 }
 
 int PM100D_getSensorInfo(intptr_t handle, char *name, char *serial, char *calibration, int16_t *type, int16_t *subtype, int16_t *flags)
 {
-	METER_OR_FAIL(m, handle);
-	(void)m;
+	if (!meterOf(handle))
+		return PM100D_ERR_INVALID_SESSION;
 	copyText(name, SENSOR_NAME);
 	copyText(serial, SENSOR_SERIAL);
 	copyText(calibration, CALIBRATION_MSG);
@@ -285,8 +285,8 @@ int PM100D_getSensorInfo(intptr_t handle, char *name, char *serial, char *calibr
 
 int PM100D_selfTest(intptr_t handle, int16_t *result)
 {
-	METER_OR_FAIL(m, handle);
-	(void)m;
+	if (!meterOf(handle))
+		return PM100D_ERR_INVALID_SESSION;
 	*result = 0;
 	return PM100D_SUCCESS;
 }
@@ -464,8 +464,8 @@ SETTER(AccelMode, uint16_t, ACCEL_MODE)						GETTER(AccelMode, uint16_t, ACCEL_M
 
 int PM100D_getFreqRange(intptr_t handle, double *lower, double *upper)
 {
-	METER_OR_FAIL(m, handle);
-	(void)m;
+	if (!meterOf(handle))
+		return PM100D_ERR_INVALID_SESSION;
 	*lower = 0;
 	*upper = 100000;
 	return PM100D_SUCCESS;
@@ -572,8 +572,8 @@ int PM100D_measEnergyDens(intptr_t handle, double *density)
 
 int PM100D_measFreq(intptr_t handle, double *frequency)
 {
-	METER_OR_FAIL(m, handle);
-	(void)m;
+	if (!meterOf(handle))
+		return PM100D_ERR_INVALID_SESSION;
 	*frequency = environmentValue("PM100D_STANDIN_FREQ");
 	return PM100D_SUCCESS;
 }

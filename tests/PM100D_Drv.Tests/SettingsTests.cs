@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using Xunit;
 
 namespace Thorlabs.PM100D.Tests
@@ -13,6 +14,7 @@ namespace Thorlabs.PM100D.Tests
 		delegate int Getter(PM100D_Drv meter, Int16 attribute, out double value);
 		delegate int StateSetter(PM100D_Drv meter, bool value);
 		delegate int StateGetter(PM100D_Drv meter, out bool value);
+		delegate int CodeGetter(PM100D_Drv meter, out Int16 value);
 
 		/// <summary>
 		/// The settings read with an attribute: name, setter, getter, min, max, default, a value inside and one
@@ -34,11 +36,7 @@ namespace Thorlabs.PM100D.Tests
 			["AccelTau"] = ((m, v) => m.setAccelTau(v), (PM100D_Drv m, Int16 a, out double v) => m.getAccelTau(a, out v), 0.07, 0.2, 0.1, 0.2, 0.15),
 		};
 
-		public static IEnumerable<object[]> RangedNames()
-		{
-			foreach (string name in Ranged.Keys)
-				yield return new object[] { name };
-		}
+		public static IEnumerable<object[]> RangedNames => Ranged.Keys.Select(name => new object[] { name });
 
 		[Theory]
 		[MemberData(nameof(RangedNames))]
@@ -83,11 +81,7 @@ namespace Thorlabs.PM100D.Tests
 			["AccelMode"] = ((m, v) => m.setAccelMode(v), (PM100D_Drv m, out bool v) => m.getAccelMode(out v), false),
 		};
 
-		public static IEnumerable<object[]> StateNames()
-		{
-			foreach (string name in States.Keys)
-				yield return new object[] { name };
-		}
+		public static IEnumerable<object[]> StateNames => States.Keys.Select(name => new object[] { name });
 
 		[Theory]
 		[MemberData(nameof(StateNames))]
@@ -105,43 +99,31 @@ namespace Thorlabs.PM100D.Tests
 			}
 		}
 
-		[Fact]
-		public void AverageCountTakes1To1000()
+		/// <summary>
+		/// The settings that are whole numbers: name, setter, getter, a value inside and the two just outside the range.
+		/// </summary>
+		static readonly Dictionary<string, (Func<PM100D_Drv, Int16, int> set, CodeGetter get, Int16 inside, Int16 below, Int16 above)> Codes = new()
 		{
-			using (PM100D_Drv meter = Driver.Open())
-			{
-				Int16 count;
-				meter.setAvgCnt(1000);
-				Driver.Fails(Driver.ParamRange, () => meter.setAvgCnt(0));
-				Driver.Fails(Driver.ParamRange, () => meter.setAvgCnt(1001));
-				meter.getAvgCnt(out count);
-				Assert.Equal(1000, count);
-			}
-		}
+			["AvgCnt"] = ((m, v) => m.setAvgCnt(v), (PM100D_Drv m, out Int16 v) => m.getAvgCnt(out v), 1000, 0, 1001),
+			["PowerUnit"] = ((m, v) => m.setPowerUnit(v), (PM100D_Drv m, out Int16 v) => m.getPowerUnit(out v), PM100D_DrvConstants.PowerUnitDbm, -1, 2),
+			["InputAdapterType"] = ((m, v) => m.setInputAdapterType(v), (PM100D_Drv m, out Int16 v) => m.getInputAdapterType(out v), 3, -1, 4),
+		};
 
-		[Fact]
-		public void PowerUnitIsWattOrDbm()
-		{
-			using (PM100D_Drv meter = Driver.Open())
-			{
-				Int16 unit;
-				meter.setPowerUnit(PM100D_DrvConstants.PowerUnitDbm);
-				Driver.Fails(Driver.ParamRange, () => meter.setPowerUnit(2));
-				meter.getPowerUnit(out unit);
-				Assert.Equal(PM100D_DrvConstants.PowerUnitDbm, unit);
-			}
-		}
+		public static IEnumerable<object[]> CodeNames => Codes.Keys.Select(name => new object[] { name });
 
-		[Fact]
-		public void InputAdapterTypeTakes0To3()
+		[Theory]
+		[MemberData(nameof(CodeNames))]
+		public void WholeNumberSettingReadsBackAndRefusesOutside(string name)
 		{
+			var s = Codes[name];
 			using (PM100D_Drv meter = Driver.Open())
 			{
-				Int16 type;
-				meter.setInputAdapterType(3);
-				Driver.Fails(Driver.ParamRange, () => meter.setInputAdapterType(4));
-				meter.getInputAdapterType(out type);
-				Assert.Equal(3, type);
+				Int16 value;
+				s.set(meter, s.inside);
+				Driver.Fails(Driver.ParamRange, () => s.set(meter, s.below));
+				Driver.Fails(Driver.ParamRange, () => s.set(meter, s.above));
+				s.get(meter, out value);
+				Assert.Equal(s.inside, value);
 			}
 		}
 
