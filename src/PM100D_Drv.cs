@@ -391,8 +391,8 @@ namespace Thorlabs.PM100D
 		/// <summary>
 		/// Reads the beam diameter in [m].
 		/// </summary>
-		/// <param name="Attribute">Selects the value to be read (0 = actual value, 2 = maximum
-        /// value that can be set, 3 = minimum value that can be set).</param>
+		/// <param name="Attribute">Selects the value to be read (0 = actual value, 1 = minimum
+        /// value that can be set, 2 = maximum value that can be set, 3 = default value).</param>
 		/// <param name="Beam_Diameter">The variable Beam_Diameter can be between 100μm and 10000μm.</param>
 		/// <returns>Zero if the function is completed successfully, otherwise an error code is returned.</returns>
 		public int getBeamDia(Int16 Attribute, out double Beam_Diameter)
@@ -420,8 +420,8 @@ namespace Thorlabs.PM100D
 		/// <summary>
 		/// Reads the wavelength value in [m].
 		/// </summary>
-		/// <param name="Attribute">Selects the value to be read (0 = actual value, 2 = maximum
-        /// value that can be set, 3 = minimum value that can be set).</param>
+		/// <param name="Attribute">Selects the value to be read (0 = actual value, 1 = minimum
+        /// value that can be set, 2 = maximum value that can be set, 3 = default value).</param>
 		/// <param name="Wavelength">Wavelength value (in m)</param>
 		/// <returns>Zero if the function is completed successfully, otherwise an error code is returned.</returns>
 		public int getWavelength(Int16 Attribute, out double Wavelength)
@@ -450,7 +450,7 @@ namespace Thorlabs.PM100D
 		/// <summary>
 		/// Reads the photodiode responsivity of the sensor in [A/W].
 		/// </summary>
-		/// <param name="Attribute">Determines what part of the responsivity is read: ([0]: Actual, [2]: max, [3]: min)</param>
+		/// <param name="Attribute">Determines what part of the responsivity is read: ([0]: Actual, [1]: min, [2]: max, [3]: default)</param>
 		/// <param name="Responsivity">The variable Responsivity can be between 0.0001 and 2 A/W.</param>
 		/// <returns>Zero if the function is completed successfully, otherwise an error code is returned.</returns>
 		public int getPhotodiodeResponsivity(Int16 Attribute, out double Responsivity)
@@ -478,7 +478,7 @@ namespace Thorlabs.PM100D
 		/// <summary>
 		/// Reads the thermopile responsivity of the sensor in [V/W].
 		/// </summary>
-		/// <param name="Attribute">Determines what part of the responsivity is read: ([0]: Actual, [2]: max, [3]: min)</param>
+		/// <param name="Attribute">Determines what part of the responsivity is read: ([0]: Actual, [1]: min, [2]: max, [3]: default)</param>
 		/// <param name="Responsivity">The variable Responsivity can be between 0.01 and 1000 V/W.</param>
 		/// <returns>Zero if the function is completed successfully, otherwise an error code is returned.</returns>
 		public int getThermopileResponsivity(Int16 Attribute, out double Responsivity)
@@ -506,7 +506,7 @@ namespace Thorlabs.PM100D
 		/// <summary>
 		/// Reads the pyrosensor responsivity of the sensor in [V/J].
 		/// </summary>
-		/// <param name="Attribute">Determines what part of the responsivity is set: ([0]: Actual, [2]: max, [3]: min)</param>
+		/// <param name="Attribute">Determines what part of the responsivity is set: ([0]: Actual, [1]: min, [2]: max, [3]: default)</param>
 		/// <param name="Responsivity">The variable Responsivity can be between 0.001 and 1000 V/J.</param>
 		/// <returns>Zero if the function is completed successfully, otherwise an error code is returned.</returns>
 		public int getPyrosensorResponsivity(Int16 Attribute, out double Responsivity)
@@ -534,7 +534,7 @@ namespace Thorlabs.PM100D
 		/// <summary>
 		/// Reads the expected energy value which tells instrument to adapt internal amplifier to certain energy values (in J).
 		/// </summary>
-		/// <param name="Attribute">Determines what part of the responsivity is set: ([0]: Actual, [2]: max, [3]: min)</param>
+		/// <param name="Attribute">Determines what part of the responsivity is set: ([0]: Actual, [1]: min, [2]: max, [3]: default)</param>
 		/// <param name="Energy_Value">Energy value</param>
 		/// <returns>Zero if the function is completed successfully, otherwise an error code is returned.</returns>
 		public int getEnergyRange(Int16 Attribute, out double Energy_Value)
@@ -562,7 +562,7 @@ namespace Thorlabs.PM100D
 		/// <summary>
 		/// Reads the actual Energy Reference value.
 		/// </summary>
-		/// <param name="Attribute">Determines what part of the responsivity is set: ([0]: Actual, [2]: max, [3]: min)</param>
+		/// <param name="Attribute">Determines what part of the responsivity is set: ([0]: Actual, [1]: min, [2]: max, [3]: default)</param>
 		/// <param name="Energy_Reference_Value">Energy reference value</param>
 		/// <returns>Zero if the function is completed successfully, otherwise an error code is returned.</returns>
 		public int getEnergyRef(Int16 Attribute, out double Energy_Reference_Value)
@@ -672,7 +672,7 @@ namespace Thorlabs.PM100D
 		/// <summary>
 		/// Reads the selected power range.
 		/// </summary>
-		/// <param name="Attribute">Determines what part of the responsivity is set: ([0]: Actual, [2]: max, [3]: min)</param>
+		/// <param name="Attribute">Determines what part of the responsivity is set: ([0]: Actual, [1]: min, [2]: max, [3]: default)</param>
 		/// <param name="Power_Value">The variable Power_Value can be between 0 and 10000 mW.</param>
 		/// <returns>Zero if the function is completed successfully, otherwise an error code is returned.</returns>
 		public int getPowerRange(Int16 Attribute, out double Power_Value)
@@ -700,7 +700,7 @@ namespace Thorlabs.PM100D
 		/// <summary>
 		/// Gets the power reference value used for relative power measurements (can be Watts or dBm).
 		/// </summary>
-		/// <param name="Attribute">Determines what part of the responsivity is set: ([0]: Actual, [2]: max, [3]: min)</param>
+		/// <param name="Attribute">Determines what part of the responsivity is set: ([0]: Actual, [1]: min, [2]: max, [3]: default)</param>
 		/// <param name="Power_Reference_Value">The variable Power_Reference_Value can be between -150 % and +150 %.</param>
 		/// <returns>Zero if the function is completed successfully, otherwise an error code is returned.</returns>
 		public int getPowerRef(Int16 Attribute, out double Power_Reference_Value)
@@ -789,7 +789,7 @@ namespace Thorlabs.PM100D
 		/// <summary>
 		/// Reads the trigger threshold for peak detector. When measured power is above set threshold also peak detector circular is lit on feel front.
 		/// </summary>
-		/// <param name="Attribute">Determines what part of the responsivity is read: ([0]: Actual, [2]: max, [3]: min)</param>
+		/// <param name="Attribute">Determines what part of the responsivity is read: ([0]: Actual, [1]: min, [2]: max, [3]: default)</param>
 		/// <param name="Peak_Detector_Threshold">The variable Peak_Detector_Threshold can be between 0 and 1200 mW.</param>
 		/// <returns>Zero if the function is completed successfully, otherwise an error code is returned.</returns>
 		public int getPeakThreshold(Int16 Attribute, out double Peak_Detector_Threshold)
@@ -911,7 +911,7 @@ namespace Thorlabs.PM100D
 		/// <summary>
 		/// Reads the thermopile accelerator tau.
 		/// </summary>
-		/// <param name="Attribute">Determines what part of the responsivity is set: ([0]: Actual, [2]: max, [3]: min)</param>
+		/// <param name="Attribute">Determines what part of the responsivity is set: ([0]: Actual, [1]: min, [2]: max, [3]: default)</param>
 		/// <param name="Thermopile_Accelerator_Tau">The variable Thermopile_Accelerator_Tau can have values 70ms, 100ms, 200ms.</param>
 		/// <returns>Zero if the function is completed successfully, otherwise an error code is returned.</returns>
 		public int getAccelTau(Int16 Attribute, out double Thermopile_Accelerator_Tau)
